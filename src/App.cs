@@ -58,6 +58,7 @@ namespace CS_Example1
                 Console.WriteLine("------------------------------------");
                 Console.WriteLine("Demo 1: DMM = AC Voltage Measurement");
                 Console.WriteLine("------------------------------------");
+                driver.Function = AgU3606xFunctionEnum.AgU3606xFunctionVoltageAC;
                 driver.Voltage.AC.Configure(1, AgU3606xResolutionEnum.AgU3606xResolution51_2);
 
                 double ACvoltage = 0.0;
